@@ -257,7 +257,7 @@ namespace WxdAutoReg
                 ProcessStartInfo processStartInfo = new ProcessStartInfo
                 {
                     FileName = filePath,
-                    WorkingDirectory = pathDir + "\\",
+                    WorkingDirectory = pathDir,
                 };
                 Process.Start(processStartInfo);
             }
