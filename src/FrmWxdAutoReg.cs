@@ -62,9 +62,8 @@ namespace WxdAutoReg
             model.db_port = arrValue[1].Trim();
             model.db_name = arrValue[2].Trim();
             model.db_inst = arrValue[3].Trim();
-            // This matches the untrimmed field, so a version with surrounding spaces or one not
-            // listed matches no case, and db_uid and db_pwd are not set here.
-            switch (arrValue[4])
+            // A version not listed matches no case, and db_uid and db_pwd are not set here.
+            switch (arrValue[4].Trim())
             {
                 case "hbposev9":
                     model.db_uid = "hbv7";

@@ -33,7 +33,7 @@ namespace WxdAutoReg.Tests
         [Fact]
         public void RegistrationWritesOneRowAndDeletesTheFile()
         {
-            Register("127.0.0.1,1433,shop_new,SQL1,hbposev9,a,b");
+            Register("127.0.0.1, 1433, shop_new, SQL1, hbposev9, a, b");
 
             DataTable dt = ConfigBll.SelectCfg("127.0.0.1", "SQL1", "shop_new");
             Assert.Equal(1, dt.Rows.Count);
