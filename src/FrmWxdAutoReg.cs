@@ -62,7 +62,7 @@ namespace WxdAutoReg
             model.db_port = arrValue[1].Trim();
             model.db_name = arrValue[2].Trim();
             model.db_inst = arrValue[3].Trim();
-            // A version not listed matches no case, and db_uid and db_pwd are not set here.
+            // A version not listed, or an empty one, matches no case and is rejected here.
             switch (arrValue[4].Trim())
             {
                 case "hbposev9":
@@ -153,13 +153,16 @@ namespace WxdAutoReg
                     model.db_uid = "starishop";
                     model.db_pwd = "<db-password>";
                     break;
+                default:
+                    GLog.WriteLog("无匹配版本");
+                    this.Close();
+                    return;
             }
             // The password is stored only in encrypted form, so this must run after the switch and
             // before InsertCfg.
             model.db_pwd = Common.DESEncrypt(model.db_pwd);
             strValue = arrValue[4].Trim();
-            // An empty version field is rejected only here, after the switch and encryption have
-            // already run.
+            // An empty version field has already been rejected by the switch above.
             if (string.IsNullOrWhiteSpace(strValue))
             {
                 GLog.WriteLog("无匹配版本");
@@ -241,6 +244,7 @@ namespace WxdAutoReg
                         GLog.WriteLog("关闭微小店助手进程异常:" + ex.Message);
                     }
                 }
+                item.Dispose();
             }
 
             try
@@ -258,7 +262,7 @@ namespace WxdAutoReg
                     FileName = filePath,
                     WorkingDirectory = pathDir,
                 };
-                Process.Start(processStartInfo);
+                Process.Start(processStartInfo)?.Dispose();
             }
             catch (Exception ex)
             {

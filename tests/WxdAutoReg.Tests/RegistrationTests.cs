@@ -60,6 +60,7 @@ namespace WxdAutoReg.Tests
         [InlineData(" ", "shop_blank")]
         [InlineData("127.0.0.1,1433,shop_six,SQL1,hbposev9,a", "shop_six")]
         [InlineData("127.0.0.1,1433,shop_noversion,SQL1, ,a,b", "shop_noversion")]
+        [InlineData("127.0.0.1,1433,shop_unlisted,SQL1,hbposev99,a,b", "shop_unlisted")]
         public void RejectedFileWritesNoRowAndStays(string content, string database)
         {
             Register(content);
