@@ -225,8 +225,7 @@ namespace WxdAutoReg
         /// </summary>
         public void ReStartProcess()
         {
-            Process[] process = Process.GetProcesses();
-            foreach (var item in process)
+            foreach (var item in Process.GetProcesses())
             {
                 // Contains matches any process whose name includes this text, and every match is
                 // killed.
